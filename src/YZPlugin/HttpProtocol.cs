@@ -3,7 +3,7 @@ using IPluginProtocol;
 using log4net;
 using log4net.Config;
 using Newtonsoft.Json;
-using ProtocolStruct;
+using static YZStaticDWSPlugin.ProtocolStruct;
 using System;
 using System.Collections.Generic;
 using System.IO;

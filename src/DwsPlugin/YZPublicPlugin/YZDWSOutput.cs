@@ -30,6 +30,12 @@ namespace YZStaticDWSPlugin
         WEIGHT_KG = 0, //单位：KG
         WEIGHT_G = 1, //单位：克
     }
+    //条码拆分类型
+    enum CodeSplitType
+    {
+        CODE_SPLIT_MIDDLE = 0, //条码之间加中间截取符
+        CODE_SPLIT_FRONT_BACK = 1, //每个条码加前后截取符
+    }
     public class YZDWSOutput
     {
         private HttpOutput m_cHttpOut;//HttpOutput对象

@@ -48,7 +48,7 @@ namespace YZStaticDWSPlugin
             }
             catch (Exception ex)
             {
-                CMGateway.Common.SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").ErrorFormat(
+                SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").ErrorFormat(
                     "[err={0}]show status window create error",
                     ex.Message);
             }
@@ -58,14 +58,14 @@ namespace YZStaticDWSPlugin
         {
             try
             {
-                String stringResourceUrl = language == LanguageTypeEnum.ENGLISH ? _languageEn : _languageZh;
+                String stringResourceUrl = language == LanguageTypeEnum.English ? _languageEn : _languageZh;
                 ResourceDictionary rd = new ResourceDictionary();
                 rd.Source = new Uri(stringResourceUrl, UriKind.RelativeOrAbsolute);
                 this.Resources.MergedDictionaries.Add(rd);
             }
             catch (Exception ex)
             {
-                CMGateway.Common.SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").ErrorFormat(
+                SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").ErrorFormat(
                    "[err={0}]MergeResource error",
                    ex.Message);
             }
@@ -79,7 +79,7 @@ namespace YZStaticDWSPlugin
             WindowInteropHelper _winHelper = new WindowInteropHelper(this);
             Win32Utils.SetParent(_winHelper.Handle, _mainPtr);
             Win32Utils.MoveWindow(_winHelper.Handle, 0, 0, rect.Right - rect.Left, rect.Bottom - rect.Top, false);
-            CMGateway.Common.SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").DebugFormat(
+            SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").DebugFormat(
                 "[Left={0},Top={1},Right={2},Bottom={3}]",
                 rect.Left, rect.Top, rect.Right, rect.Bottom);
         }
@@ -95,7 +95,7 @@ namespace YZStaticDWSPlugin
             }
             catch (Exception ex)
             {
-                CMGateway.Common.SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Error(ex);
+                SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Error(ex);
             }
         }
 
@@ -123,7 +123,7 @@ namespace YZStaticDWSPlugin
             }
             catch (Exception ex)
             {
-                CMGateway.Common.SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Error(ex);
+                SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Error(ex);
             }
         }
 
