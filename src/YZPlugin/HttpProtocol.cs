@@ -152,6 +152,7 @@ namespace YZStaticDWSPlugin
                 InitConfig();
 
                 //线程初始化
+                _exit = false;
                 InitThread();
                 if (m_cYZDWSOutput == null)
                 {
