@@ -1,7 +1,7 @@
 // Stand-in for the YZ (CSB) API server: an HttpListener on a loopback address that checks each
 // checkVolumeDDByCsb / checkWeightDDByCsb post as YZDWSOutput signs it (access key, _api_signature,
 // messageHeader sysCode and sign, api name, waybillNo), keeps the records it accepted and answers in
-// the ResJsonData shape of src/DwsPlugin/YZPublicPlugin/VolWeightStuct.cs.
+// the ResJsonData shape of src/DwsPlugin/YZPublicPlugin/VolWeightStruct.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
