@@ -22,7 +22,7 @@ namespace YZStaticDWSPlugin
         private PluginInfoConfig m_cPluginConfig = null;
         public PluginInfo m_cPluginInfo = new PluginInfo();
         private componentMsgCallback m_fComMsgCallback = null; 
-        private Dictionary<string, OutputMsgAsyncParams> _queneOutput = new Dictionary<string, OutputMsgAsyncParams>();
+        private Dictionary<string, OutputMsgAsyncParams> _queueOutput = new Dictionary<string, OutputMsgAsyncParams>();
         private OutputTypeEnum _outputType = OutputTypeEnum.OUTPUT_ASYNC;
         private OutputAsyncCallback _outputAsyncCallback = null;
         private bool _exit = false;
@@ -35,7 +35,7 @@ namespace YZStaticDWSPlugin
 
         //配置参数
         private int _splitType = 0;
-        private int _volumeUint = 0;
+        private int _volumeUnit = 0;
         private int _weightUnit = 0;
         private int _delayTime = 0;
         
@@ -269,7 +269,7 @@ namespace YZStaticDWSPlugin
         {
             SingleInstance<logger>.GetInstance().log(LogName).DebugFormat("[configWindowHandle={0}]", handle);
 
-            int cfgWinowID = 0;
+            int cfgWindowID = 0;
 
             try
             {
@@ -295,7 +295,7 @@ namespace YZStaticDWSPlugin
                 SingleInstance<logger>.GetInstance().log(LogName).ErrorFormat("[err={0}] set config window handle error.", err.Message);
             }
 
-            return cfgWinowID;
+            return cfgWindowID;
         }
 
         public int SetPluginConfig(string strConfig)
@@ -394,19 +394,19 @@ namespace YZStaticDWSPlugin
 
                 lock (_lockAsync)
                 {
-                    if (_queneOutput.ContainsKey(guid))
+                    if (_queueOutput.ContainsKey(guid))
                     {
                         SingleInstance<logger>.GetInstance().log(LogName).InfoFormat("[guid={0}] The guid has existed", guid);
                         return;
                     }
 
-                    if (_queneOutput.Count < _maxCountMsg)
+                    if (_queueOutput.Count < _maxCountMsg)
                     {
                         OutputMsgAsyncParams param = new OutputMsgAsyncParams();
                         param.Guid = guid;
                         param.Msg = strMsg;
                         param.RefreshStatus = refreshStatus;
-                        _queneOutput.Add(guid, param);
+                        _queueOutput.Add(guid, param);
                     }
                     else
                     {
@@ -594,7 +594,7 @@ namespace YZStaticDWSPlugin
                 _backDelimiter = BussinessParam.BackDelimiter;
                 _middleDelimiter = BussinessParam.MiddleDelimiter;
                 _customNoread = BussinessParam.CustomNoread;
-                _volumeUint = BussinessParam.VolumeUnit;
+                _volumeUnit = BussinessParam.VolumeUnit;
                 _weightUnit = BussinessParam.WeightUnit;
                 _delayTime = BussinessParam.DelayTime;
 
@@ -702,7 +702,7 @@ namespace YZStaticDWSPlugin
                         {
                             string tmpKey = "";
 
-                            foreach (KeyValuePair<string, OutputMsgAsyncParams> kvp in _queneOutput)
+                            foreach (KeyValuePair<string, OutputMsgAsyncParams> kvp in _queueOutput)
                             {
                                 asyncParams = kvp.Value;
                                 tmpKey = kvp.Key;
@@ -710,7 +710,7 @@ namespace YZStaticDWSPlugin
                             }
                             if (!String.IsNullOrEmpty(tmpKey))
                             {
-                                _queneOutput.Remove(tmpKey);
+                                _queueOutput.Remove(tmpKey);
                             }
                         }
 
@@ -726,7 +726,7 @@ namespace YZStaticDWSPlugin
 
                 lock (_lockAsync)
                 {
-                    _queneOutput.Clear();
+                    _queueOutput.Clear();
                 }
             }
             catch (Exception err)
@@ -839,7 +839,7 @@ namespace YZStaticDWSPlugin
         private void UnitTurn(ref ProtocolStruct.FusionResult fusionInfo)
         {
             // 单位： 1:cm
-            if (1 == _volumeUint)
+            if (1 == _volumeUnit)
             {
                 fusionInfo.VolumeInfo.Length /= 10;
                 fusionInfo.VolumeInfo.Width /= 10;

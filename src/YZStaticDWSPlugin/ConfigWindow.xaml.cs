@@ -26,17 +26,17 @@ namespace YZStaticDWSPlugin
         List<string> _weightUnitList = new List<string> { "kg", "g" };
         List<string> _volumeUnitList = new List<string> { "mm", "cm" };
         WindowActivedCallback _activedCallback;
-        public ConfigWindow(HttpProtocol tcpProtocol, int parentHandle, IPluginProtocol.ShowSaveResultDialogCallback showResult)
+        public ConfigWindow(HttpProtocol httpProtocol, int parentHandle, IPluginProtocol.ShowSaveResultDialogCallback showResult)
         {
             try
             {
                 InitializeComponent();
 
-                MergeResource(tcpProtocol.Language);
-                templateExControl.LanguageEx = tcpProtocol.Language == IPluginProtocol.LanguageTypeEnum.ChineseSimple? LanguageTypeEnum.English: LanguageTypeEnum.ChineseSimple;
-                codeSplitControl.LanguageEx = tcpProtocol.Language == IPluginProtocol.LanguageTypeEnum.ChineseSimple ? LanguageTypeEnum.English : LanguageTypeEnum.ChineseSimple;
+                MergeResource(httpProtocol.Language);
+                templateExControl.LanguageEx = httpProtocol.Language == IPluginProtocol.LanguageTypeEnum.ChineseSimple? LanguageTypeEnum.English: LanguageTypeEnum.ChineseSimple;
+                codeSplitControl.LanguageEx = httpProtocol.Language == IPluginProtocol.LanguageTypeEnum.ChineseSimple ? LanguageTypeEnum.English : LanguageTypeEnum.ChineseSimple;
 
-                _protocol = tcpProtocol;
+                _protocol = httpProtocol;
                 _parentHandle = parentHandle;
                 showSaveResultDialog = showResult;
                 Init();

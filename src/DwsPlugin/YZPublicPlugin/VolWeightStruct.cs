@@ -25,7 +25,7 @@ namespace YZStaticDWSPlugin
         public string serialNo { get; set; } //流水号  每一个请求的唯一标识
     }
     // 体积消息体json类
-    public class VolumeUoloadParam
+    public class VolumeUploadParam
     {
         public string waybillNo { get; set; } //单号
         public string opOrgCode { get; set; } //分拨中心编号
@@ -41,7 +41,7 @@ namespace YZStaticDWSPlugin
     }
 
     // 重量消息体json类
-    public class WeightUoloadParam
+    public class WeightUploadParam
     {
         public string waybillNo { get; set; } //单号
         public string opOrgCode { get; set; } //分拨中心编号

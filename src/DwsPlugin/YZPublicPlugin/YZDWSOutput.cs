@@ -41,9 +41,9 @@ namespace YZStaticDWSPlugin
         private HttpOutput m_cHttpOut;//HttpOutput对象
         private ParamModel m_cBussinessParam = new ParamModel();
 
-        private VolumeUoloadParam m_cVolUploadParams = new VolumeUoloadParam();
+        private VolumeUploadParam m_cVolUploadParams = new VolumeUploadParam();
 
-        private WeightUoloadParam m_cWeightUoloadParams = new WeightUoloadParam();
+        private WeightUploadParam m_cWeightUploadParams = new WeightUploadParam();
 
         private readonly string API_VERSION = "1.0.0";
         private readonly string API_NAME_VOLUME = "checkVolumeDDByCsb";
@@ -80,12 +80,12 @@ namespace YZStaticDWSPlugin
                 m_cVolUploadParams.createUserCode = oModel.UserCode;
                 m_cVolUploadParams.createUserName = oModel.UserName;
 
-                m_cWeightUoloadParams.opOrgCode = oModel.OpOrgCode;
-                m_cWeightUoloadParams.opOrgName = oModel.OpOrgName;
-                m_cWeightUoloadParams.shopCode = oModel.ShopCode;
-                m_cWeightUoloadParams.shopName = oModel.ShopName;
-                m_cWeightUoloadParams.createUserCode = oModel.UserCode;
-                m_cWeightUoloadParams.createUserName = oModel.UserName;
+                m_cWeightUploadParams.opOrgCode = oModel.OpOrgCode;
+                m_cWeightUploadParams.opOrgName = oModel.OpOrgName;
+                m_cWeightUploadParams.shopCode = oModel.ShopCode;
+                m_cWeightUploadParams.shopName = oModel.ShopName;
+                m_cWeightUploadParams.createUserCode = oModel.UserCode;
+                m_cWeightUploadParams.createUserName = oModel.UserName;
             }
         }
         //推送结果信息至客户服务器
@@ -144,9 +144,9 @@ namespace YZStaticDWSPlugin
                 headDic["messageHeader"] = CreateQueryHeader(strPostBody, m_cBussinessParam.Password, m_cBussinessParam.SysCode);
 
                 string strSignSrc = CreateOrgSignStr(headDic);
-                string strSinged = Security_HMAC_SHA1(strSignSrc, m_cBussinessParam.ScanSK);
-                SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Info("签名：" + strSinged);
-                headDic["_api_signature"] = strSinged;
+                string strSigned = Security_HMAC_SHA1(strSignSrc, m_cBussinessParam.ScanSK);
+                SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Info("签名：" + strSigned);
+                headDic["_api_signature"] = strSigned;
 
                 string sendBody = "messageHeader=" + headDic["messageHeader"] + "&weightCheckPdaParameter=" + headDic["weightCheckPdaParameter"];
                 //2.调用http客户端发送消息体
@@ -186,10 +186,10 @@ namespace YZStaticDWSPlugin
                 string strPostBody = "";
                 lock (m_oParamLock)
                 {
-                    m_cWeightUoloadParams.waybillNo = strCode;
-                    m_cWeightUoloadParams.weight = nWeight;
+                    m_cWeightUploadParams.waybillNo = strCode;
+                    m_cWeightUploadParams.weight = nWeight;
 
-                    strPostBody = Newtonsoft.Json.JsonConvert.SerializeObject(m_cWeightUoloadParams);
+                    strPostBody = Newtonsoft.Json.JsonConvert.SerializeObject(m_cWeightUploadParams);
                 }
 
 
@@ -202,9 +202,9 @@ namespace YZStaticDWSPlugin
                 headDic["messageHeader"] = CreateQueryHeader(strPostBody, m_cBussinessParam.Password, m_cBussinessParam.SysCode);
 
                 string strSignSrc = CreateOrgSignStr(headDic);
-                string strSinged = Security_HMAC_SHA1(strSignSrc, m_cBussinessParam.ScanSK);
-                SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Info("签名：" + strSinged);
-                headDic["_api_signature"] = strSinged;
+                string strSigned = Security_HMAC_SHA1(strSignSrc, m_cBussinessParam.ScanSK);
+                SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Info("签名：" + strSigned);
+                headDic["_api_signature"] = strSigned;
 
                 string sendBody = "messageHeader=" + headDic["messageHeader"] + "&weightCheckPdaParameter=" + headDic["weightCheckPdaParameter"];
                 //2.调用http客户端发送消息体

@@ -13,7 +13,7 @@ namespace YZStaticDWSPlugin
     public partial class UILogic : IPlugin
     {
         ParamModel paramModel = new ParamModel();
-        YZDWSOutput m_ObjYZHttpOutput = new YZDWSOutput();
+        YZDWSOutput m_cYZDWSOutput = new YZDWSOutput();
 
 
         #region 接口方法
@@ -41,7 +41,7 @@ namespace YZStaticDWSPlugin
         public void initOutput()
         {
             GetConfigParam();
-            m_ObjYZHttpOutput.InitOutput(paramModel);
+            m_cYZDWSOutput.InitOutput(paramModel);
             SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Debug("INITOUTPUT");
         }
         /// <summary>
@@ -51,7 +51,7 @@ namespace YZStaticDWSPlugin
         public int UpdateParams()
         {
             GetConfigParam();
-            m_ObjYZHttpOutput.UpdateParams(paramModel);
+            m_cYZDWSOutput.UpdateParams(paramModel);
             return 0;
         }
         /// <summary>
@@ -66,11 +66,11 @@ namespace YZStaticDWSPlugin
             JObject plugin = JObject.Parse(pluginconfigdata.ToString());
             paramModel = JsonClass.GetPluginpar<ParamModel>(plugin, "param");
 
-            JArray jArray1 = (JArray)plugin["param"]["OpTypeSetting"];
-            int nOpType1 = int.Parse(jArray1.First(p => p["OpType"].ToString() == "体积").Values().ElementAt(2).Value<string>());
-            int nOpType2 = int.Parse(jArray1.First(p => p["OpType"].ToString() == "称重").Values().ElementAt(2).Value<string>());
-            paramModel.VolumeUploadEnable = (nOpType1 == 1 ? true : false);
-            paramModel.WeightUploadEnable = (nOpType2 == 1 ? true : false);
+            JArray jArrayOpType = (JArray)plugin["param"]["OpTypeSetting"];
+            int nVolumeUpload = int.Parse(jArrayOpType.First(p => p["OpType"].ToString() == "体积").Values().ElementAt(2).Value<string>());
+            int nWeightUpload = int.Parse(jArrayOpType.First(p => p["OpType"].ToString() == "称重").Values().ElementAt(2).Value<string>());
+            paramModel.VolumeUploadEnable = (nVolumeUpload == 1 ? true : false);
+            paramModel.WeightUploadEnable = (nWeightUpload == 1 ? true : false);
 
             return true;
         }

@@ -59,12 +59,12 @@ namespace YZStaticDWSPlugin
             try
             {
                 Regex regex = new Regex(@"{0x[0-9,a-f]{2}}", RegexOptions.IgnoreCase);
-                MatchCollection macthCollection = regex.Matches(data);
-                for (int i = 0; i < macthCollection.Count; i++)
+                MatchCollection matchCollection = regex.Matches(data);
+                for (int i = 0; i < matchCollection.Count; i++)
                 {
-                    string value = macthCollection[i].Value.Substring(3, 2);
+                    string value = matchCollection[i].Value.Substring(3, 2);
                     string asc = char.ConvertFromUtf32(Convert.ToInt32(value, 16));
-                    data = Regex.Replace(data, macthCollection[i].Value, asc, RegexOptions.IgnoreCase);
+                    data = Regex.Replace(data, matchCollection[i].Value, asc, RegexOptions.IgnoreCase);
                 }
                 return data;
             }
