@@ -102,7 +102,7 @@ namespace YZStaticDWSPlugin
                 if (_protocol != null)
                 {
                     btnSave.IsEnabled = false;
-                    Task.Run((Action)(() =>
+                    Task.Run(() =>
                     {
                         bool isSucess = false;
                         try
@@ -113,15 +113,15 @@ namespace YZStaticDWSPlugin
                         {
                             SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Error(ex);
                         }
-                        this.Dispatcher.Invoke((Action)(() =>
+                        this.Dispatcher.Invoke(() =>
                         {
                             btnSave.IsEnabled = true;
                             if (showSaveResultDialog != null)
                             {
                                 this.showSaveResultDialog(isSucess);
                             }
-                        }));
-                    }));
+                        });
+                    });
                 }
             }
             catch (Exception ex)

@@ -159,8 +159,7 @@ namespace YZStaticDWSPlugin
 
 
                 //3.解析返回的内容
-                ResJsonData oResParams = new ResJsonData();
-                oResParams = Newtonsoft.Json.JsonConvert.DeserializeObject<ResJsonData>(ret);
+                ResJsonData oResParams = Newtonsoft.Json.JsonConvert.DeserializeObject<ResJsonData>(ret);
                 if (oResParams.body.body.retBody.flag != "0")
                 {
                     nRetVol = (int)HTTP_OUTPUT.HTTP_SEND_ERROR;
@@ -217,8 +216,7 @@ namespace YZStaticDWSPlugin
 
 
                 //3.解析返回的内容
-                ResJsonData oResParams = new ResJsonData();
-                oResParams = Newtonsoft.Json.JsonConvert.DeserializeObject<ResJsonData>(ret);
+                ResJsonData oResParams = Newtonsoft.Json.JsonConvert.DeserializeObject<ResJsonData>(ret);
                 if (oResParams.body.body.retBody.flag != "0")
                 {
                     nRetWeight = (int)HTTP_OUTPUT.HTTP_SEND_ERROR;

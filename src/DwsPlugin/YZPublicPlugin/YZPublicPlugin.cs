@@ -69,8 +69,8 @@ namespace YZStaticDWSPlugin
             JArray jArrayOpType = (JArray)plugin["param"]["OpTypeSetting"];
             int nVolumeUpload = int.Parse(jArrayOpType.First(p => p["OpType"].ToString() == "体积").Values().ElementAt(2).Value<string>());
             int nWeightUpload = int.Parse(jArrayOpType.First(p => p["OpType"].ToString() == "称重").Values().ElementAt(2).Value<string>());
-            paramModel.VolumeUploadEnable = (nVolumeUpload == 1 ? true : false);
-            paramModel.WeightUploadEnable = (nWeightUpload == 1 ? true : false);
+            paramModel.VolumeUploadEnable = nVolumeUpload == 1;
+            paramModel.WeightUploadEnable = nWeightUpload == 1;
 
             return true;
         }

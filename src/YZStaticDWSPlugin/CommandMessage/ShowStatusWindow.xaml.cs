@@ -140,7 +140,7 @@ namespace YZStaticDWSPlugin
                 {
                     UploadStatusBg = new BrushConverter().ConvertFrom("#E80000") as Brush;
                 }
-            }), new object[] { });
+            }));
         }
 
         private void ConnectUpdateControl(TextBlock tb, string value)
@@ -156,7 +156,7 @@ namespace YZStaticDWSPlugin
                 {
                     ConnectStatusBg = new BrushConverter().ConvertFrom("#E80000") as Brush;
                 }
-            }), new object[] { });
+            }));
         }
     }
 }
