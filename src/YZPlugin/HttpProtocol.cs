@@ -343,7 +343,7 @@ namespace YZStaticDWSPlugin
                 int nResult = m_cYZDWSOutput.PostResultMsg(fusionInfo);
 
                 string uploadResponse = "";
-                if (nResult == 0)
+                if (nResult == (int)HTTP_OUTPUT.HTTP_OK)
                 {
                     uploadResponse = "上传成功";
                     response.UploadState = 0;
@@ -784,7 +784,7 @@ namespace YZStaticDWSPlugin
                 if (0 == fusionInfo.CodeInfo.GetAllCodeList().Count)
                 {
                     //无码模式
-                    if (0 == _splitType)
+                    if ((int)CodeSplitType.CODE_SPLIT_MIDDLE == _splitType)
                     {
                         tmpCode = _customNoread;
                     }
@@ -796,7 +796,7 @@ namespace YZStaticDWSPlugin
                 else
                 {
                     //输出条码
-                    if (0 == _splitType)
+                    if ((int)CodeSplitType.CODE_SPLIT_MIDDLE == _splitType)
                     {
                         tmpCode = fusionInfo.CodeInfo.GetAllCodeString("", "", FormatBinaryWildcard(_middleDelimiter));
                     }
@@ -839,7 +839,7 @@ namespace YZStaticDWSPlugin
         private void UnitTurn(ref ProtocolStruct.FusionResult fusionInfo)
         {
             // 单位： 1:cm
-            if (1 == _volumeUnit)
+            if ((int)VOLUME_UNIT.VOLUME_CM == _volumeUnit)
             {
                 fusionInfo.VolumeInfo.Length /= 10;
                 fusionInfo.VolumeInfo.Width /= 10;
@@ -847,7 +847,7 @@ namespace YZStaticDWSPlugin
                 fusionInfo.VolumeInfo.VolumeValue /= (float)1000;
             }
 
-            if (1 == _weightUnit)
+            if ((int)WEIGHT_UNIT.WEIGHT_G == _weightUnit)
             {
                 fusionInfo.WeightInfo.WeightValue *= 1000;
             }

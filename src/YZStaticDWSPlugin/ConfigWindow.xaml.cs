@@ -157,7 +157,7 @@ namespace YZStaticDWSPlugin
 
             int volumeUnit = (int)value;
 
-            if (volumeUnit != 0)
+            if (volumeUnit != (int)VOLUME_UNIT.VOLUME_MM)
             {
                 return "cm";
             }
@@ -170,11 +170,11 @@ namespace YZStaticDWSPlugin
             string content = (string)value;
             if (content == "mm")
             {
-                return 0;
+                return (int)VOLUME_UNIT.VOLUME_MM;
             }
             else
             {
-                return 1;
+                return (int)VOLUME_UNIT.VOLUME_CM;
             }
         }
     }
@@ -188,7 +188,7 @@ namespace YZStaticDWSPlugin
 
             int weightUnit = (int)value;
 
-            if (weightUnit != 0)
+            if (weightUnit != (int)WEIGHT_UNIT.WEIGHT_KG)
             {
                 return "g";
             }
@@ -201,11 +201,11 @@ namespace YZStaticDWSPlugin
             string content = (string)value;
             if (content == "kg")
             {
-                return 0;
+                return (int)WEIGHT_UNIT.WEIGHT_KG;
             }
             else
             {
-                return 1;
+                return (int)WEIGHT_UNIT.WEIGHT_G;
             }
 
         }

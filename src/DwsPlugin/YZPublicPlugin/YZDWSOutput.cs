@@ -92,7 +92,7 @@ namespace YZStaticDWSPlugin
         public int PostResultMsg(ProtocolStruct.FusionResult tInfo)
         {
             SingleInstance<logger>.GetInstance().log("CMGatewayYZPlugin").Info("Begin Output!");
-            int nRet = 0;
+            int nRet = (int)HTTP_OUTPUT.HTTP_OK;
             try
             {
                 string strCode = tInfo.CodeInfo.GetAllCodeString(",");
@@ -120,7 +120,7 @@ namespace YZStaticDWSPlugin
         //推送体积数据
         private int DoPostVolMsg(string strCode, int nLength, int nWidth, int nHeight)
         {
-            int nRetVol = 0;
+            int nRetVol = (int)HTTP_OUTPUT.HTTP_OK;
             try
             {
                 //1.拼装请求消息体json
@@ -178,7 +178,7 @@ namespace YZStaticDWSPlugin
         //推送重量数据
         private int DoPostWeightMsg(string strCode, int nWeight)
         {
-            int nRetWeight = 0;
+            int nRetWeight = (int)HTTP_OUTPUT.HTTP_OK;
             try
             {
                 //1.拼装请求消息体json
